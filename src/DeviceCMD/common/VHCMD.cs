@@ -197,10 +197,10 @@ namespace DeviceCMD.common
                                 {
                                     int lpos1 = s.IndexOf("In-use by:");
                                     int lpos2 = s.LastIndexOf("at");
-                                    // The 10 skips "In-use by:". For "In-use by: c1 at host)" this
-                                    // yields " c1", keeping the leading space and dropping the one
-                                    // before "at". linked becomes "host".
-                                    string linkClientId = s.Substring(lpos1 + 10, lpos2 - lpos1 - 11);
+                                    // The 11 skips "In-use by: ". For "In-use by: c1 at host)" this
+                                    // yields "c1", dropping the space before "at". linked becomes
+                                    // "host".
+                                    string linkClientId = s.Substring(lpos1 + 11, lpos2 - lpos1 - 12);
                                     port_.linkClientId = linkClientId;
 
                                     string linked = s.Substring(lpos2 + 2);
@@ -318,7 +318,7 @@ namespace DeviceCMD.common
                                 {
                                     int lpos1 = s.IndexOf("In-use by:");
                                     int lpos2 = s.LastIndexOf("at");
-                                    string linkClientId = s.Substring(lpos1 + 10, lpos2 - lpos1 - 11);
+                                    string linkClientId = s.Substring(lpos1 + 11, lpos2 - lpos1 - 12);
                                     port_.linkClientId = linkClientId;
 
                                     string linked = s.Substring(lpos2 + 2);
