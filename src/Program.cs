@@ -468,7 +468,7 @@ class Program
     }
     private static string GetAddressByPortNo(string addressStr, string portNo)
     {
-        var addressArr = addressStr.Split(',');
+        var addressArr = addressStr.Split(',', StringSplitOptions.RemoveEmptyEntries);
         Dictionary<string, string> addressDic = new Dictionary<string, string>();
         foreach (var item in addressArr)
         {
