@@ -147,7 +147,7 @@ namespace DeviceCMD.Tests
             Assert.Equal("ok\n", Run("autoconnect", "1", "127.0.0.1", "12823", "2"));
             Assert.Contains("  PortNo 2\n    Address: 12\n    LinkStatus: 2\n    LinkUser: \n    LinkUserClientId: \n    AutoConnect: on\n", Run("list"));
             Assert.Equal("ok\n", Run("disautoconnect", "1", "127.0.0.1", "12823", "2"));
-            Assert.Contains("    LinkUserClientId: \n    AutoConnect: off\n", Run("list"));
+            Assert.Contains("  PortNo 2\n    Address: 12\n    LinkStatus: 2\n    LinkUser: \n    LinkUserClientId: \n    AutoConnect: off\n", Run("list"));
         }
 
         [Fact]
