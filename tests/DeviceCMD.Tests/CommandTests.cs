@@ -38,9 +38,13 @@ namespace DeviceCMD.Tests
             info.Environment["HOME"] = Path.Combine(folder, "home");
             info.Environment["VHCLIENT_STATE"] = Path.Combine(folder, "client.json");
             using Process p = Process.Start(info);
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return output;
+            Task<string> output = p.StandardOutput.ReadToEndAsync();
+            // A run that hangs is ended, so its test fails instead of waiting forever.
+            if (!p.WaitForExit(60000))
+            {
+                p.Kill(true);
+            }
+            return output.Result;
         }
 
         private string Settings()
@@ -103,6 +107,10 @@ namespace DeviceCMD.Tests
                 "DeviceNumber: 2\nIP: 127.0.0.1\nPort: 12824\n" +
                 "\n  PortNo 1\n    Address: 21\n    LinkStatus: 2\n    LinkUser: \n    LinkUserClientId: \n    AutoConnect: off\n    PowerStatus: off\n",
                 Run("list"));
+
+            // The client's service is not running: its reply lists no hub.
+            File.WriteAllText(Path.Combine(folder, "client.json"), "{\"stopped\": true}");
+            Assert.Equal("not found\n", Run("list"));
         }
 
         [Fact]

@@ -263,7 +263,9 @@ namespace DeviceCMD.common
                     // The command is typed into bash's standard input, so it goes through shell
                     // parsing.
                     p.StandardInput.WriteLine(cmd);
-                    p.StandardInput.AutoFlush = true;
+                    // Closing standard input ends bash once the command is done, so reading ends
+                    // even where the reply has no "Auto-Find currently" line.
+                    p.StandardInput.Close();
 
                     string s = null;
                     int dno = 0;
@@ -416,7 +418,9 @@ namespace DeviceCMD.common
 
                 p.Start();
                 p.StandardInput.WriteLine(cmd);
-                p.StandardInput.AutoFlush = true;
+                // Closing standard input ends bash once the command is done, so reading ends
+                // even where the reply has no ADDRESS line.
+                p.StandardInput.Close();
 
                 string s = null;
                 while ((s = p.StandardOutput.ReadLine()) != null)
