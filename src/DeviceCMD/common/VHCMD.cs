@@ -210,12 +210,12 @@ namespace DeviceCMD.common
                             }
                             else
                                 port_.linkStatus = "2";
-                            int pos1 = s.IndexOf(deviceNum);
-                            // The address is the text between the deviceNum character plus one
-                            // separator and the first ")". For "--> Dev (h.12)" with deviceNum
+                            int pos1 = s.IndexOf("(" + deviceNum + ".") + 1;
+                            // The address is the text between "(" plus deviceNum plus one
+                            // separator and the next ")". For "--> Dev (h.12)" with deviceNum
                             // "h", that gives "12".
                             string address = s.Substring(pos1 + deviceNum.Length + 1,
-                                s.IndexOf(")") - pos1 - deviceNum.Length - 1);
+                                s.IndexOf(")", pos1) - pos1 - deviceNum.Length - 1);
                             port_.address = address;
 
                             port_.pid = dno;
@@ -330,9 +330,9 @@ namespace DeviceCMD.common
                             }
                             else
                                 port_.linkStatus = "2";
-                            int pos1 = s.IndexOf(deviceNum);
+                            int pos1 = s.IndexOf("(" + deviceNum + ".") + 1;
                             string address = s.Substring(pos1 + deviceNum.Length + 1,
-                                s.IndexOf(")") - pos1 - deviceNum.Length - 1);
+                                s.IndexOf(")", pos1) - pos1 - deviceNum.Length - 1);
                             port_.address = address;
 
                             port_.pid = dno;
