@@ -196,7 +196,7 @@ namespace DeviceCMD.common
                                 else
                                 {
                                     int lpos1 = s.IndexOf("In-use by:");
-                                    int lpos2 = s.LastIndexOf("at");
+                                    int lpos2 = s.IndexOf(" at ", lpos1) + 1;
                                     // The 11 skips "In-use by: ". For "In-use by: c1 at host)" this
                                     // yields "c1", dropping the space before "at". linked becomes
                                     // "host".
@@ -319,7 +319,7 @@ namespace DeviceCMD.common
                                 else
                                 {
                                     int lpos1 = s.IndexOf("In-use by:");
-                                    int lpos2 = s.LastIndexOf("at");
+                                    int lpos2 = s.IndexOf(" at ", lpos1) + 1;
                                     string linkClientId = s.Substring(lpos1 + 11, lpos2 - lpos1 - 12);
                                     port_.linkClientId = linkClientId;
 
