@@ -55,7 +55,7 @@ namespace DeviceCMD.common
             {
                 // On Windows the console output is ignored. The result is judged only from
                 // usbout.txt.
-                var cmd = string.Format("vhui64.exe -t \"MANUAL HUB ADD,{0}\" -r {1}usbout.txt", EscapeArg(ip),
+                var cmd = string.Format("vhui64.exe -t \"MANUAL HUB ADD,{0}\" -r \"{1}usbout.txt\"", EscapeArg(ip),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -78,7 +78,7 @@ namespace DeviceCMD.common
         {
             if (Program.isWindows)
             {
-                var cmd = string.Format("vhui64.exe -t \"MANUAL HUB REMOVE,{0}\" -r {1}usbout.txt", EscapeArg(ip),
+                var cmd = string.Format("vhui64.exe -t \"MANUAL HUB REMOVE,{0}\" -r \"{1}usbout.txt\"", EscapeArg(ip),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -98,7 +98,7 @@ namespace DeviceCMD.common
         public override bool AutoFindHub()
         {
             // This always runs vhui64.exe, on every platform.
-            var cmd = string.Format("vhui64.exe -t \"AUTOFIND\" -r {0}usbout.txt", appPath);
+            var cmd = string.Format("vhui64.exe -t \"AUTOFIND\" -r \"{0}usbout.txt\"", appPath);
             var output = "";
             RunCmd(cmd, out output);
             return checkIsSuccess("ok");
@@ -450,7 +450,7 @@ namespace DeviceCMD.common
             {
                 // Identical to PortUnlink. Only deviceNumber reaches the client, and ip and portNo
                 // are ignored.
-                var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r {1}usbout.txt", EscapeArg(deviceNumber),
+                var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -472,9 +472,9 @@ namespace DeviceCMD.common
                 // With a password the command becomes "USE,<device>,<password>". An empty or null
                 // pwd sends plain "USE,<device>".
                 if (string.IsNullOrEmpty(pwd))
-                    cmd = string.Format("vhui64.exe -t \"USE,{0}\" -r {1}usbout.txt", EscapeArg(deviceNumber), appPath);
+                    cmd = string.Format("vhui64.exe -t \"USE,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber), appPath);
                 else
-                    cmd = string.Format("vhui64.exe -t \"USE,{0},{1}\" -r {2}usbout.txt", EscapeArg(deviceNumber), EscapeArg(pwd),
+                    cmd = string.Format("vhui64.exe -t \"USE,{0},{1}\" -r \"{2}usbout.txt\"", EscapeArg(deviceNumber), EscapeArg(pwd),
                         appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -496,7 +496,7 @@ namespace DeviceCMD.common
         {
             if (Program.isWindows)
             {
-                var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r {1}usbout.txt", EscapeArg(deviceNumber),
+                var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -517,7 +517,7 @@ namespace DeviceCMD.common
         {
             if (Program.isWindows)
             {
-                var cmd = string.Format("vhui64.exe -t \"STOP USING ALL LOCAL\" -r {0}usbout.txt", appPath);
+                var cmd = string.Format("vhui64.exe -t \"STOP USING ALL LOCAL\" -r \"{0}usbout.txt\"", appPath);
                 var output = "";
                 RunCmd(cmd, out output);
                 return checkIsSuccess("ok");
@@ -584,7 +584,7 @@ namespace DeviceCMD.common
             if (Program.isWindows)
             {
                 // Only deviceNumber is sent. portNo and ip are not used.
-                var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r {1}usbout.txt", EscapeArg(deviceNumber),
+                var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -602,7 +602,7 @@ namespace DeviceCMD.common
         {
             if (Program.isWindows)
             {
-                var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r {1}usbout.txt", EscapeArg(deviceNumber),
+                var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
                 var output = "";
                 RunCmd(cmd, out output);
@@ -623,7 +623,7 @@ namespace DeviceCMD.common
         {
             if (Program.isWindows)
             {
-                var cmd = string.Format("vhui64.exe -t \"AUTO USE CLEAR ALL\" -r {0}usbout.txt", appPath);
+                var cmd = string.Format("vhui64.exe -t \"AUTO USE CLEAR ALL\" -r \"{0}usbout.txt\"", appPath);
                 var output = "";
                 RunCmd(cmd, out output);
                 return checkIsSuccess("ok");
@@ -644,7 +644,7 @@ namespace DeviceCMD.common
             // files go in appPath.
             string ini = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                 "vhui.ini");
-            var cmd = string.Format("vhui64.exe -i -c " + ini + " -l {0}usblog.log -r {1}usbout.txt",
+            var cmd = string.Format("vhui64.exe -i -c \"" + ini + "\" -l \"{0}usblog.log\" -r \"{1}usbout.txt\"",
                 appPath, appPath);
             var output = "";
             RunCmd(cmd, out output);
