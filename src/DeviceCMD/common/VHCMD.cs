@@ -97,11 +97,18 @@ namespace DeviceCMD.common
         /// </summary>
         public override bool AutoFindHub()
         {
-            // This always runs vhui64.exe, on every platform.
-            var cmd = string.Format("vhui64.exe -t \"AUTOFIND\" -r \"{0}usbout.txt\"", appPath);
-            var output = "";
-            RunCmd(cmd, out output);
-            return checkIsSuccess("ok");
+            if (Program.isWindows)
+            {
+                var cmd = string.Format("vhui64.exe -t \"AUTOFIND\" -r \"{0}usbout.txt\"", appPath);
+                var output = "";
+                RunCmd(cmd, out output);
+                return checkIsSuccess("ok");
+            }
+
+            var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTOFIND\"", Program.osArch);
+            var outputLinux = "";
+            RunCmdLinux(cmdLinux, out outputLinux);
+            return outputLinux.Trim().ToLower() == "ok" ? true : false;
         }
 
         /// <summary>
