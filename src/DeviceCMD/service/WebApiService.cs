@@ -56,7 +56,7 @@ namespace DeviceCMD.service
             httpItem.Method = "POST";
 
             string data = string.Format("id={0}&oldPassword={1}&newPassword={2}&_method={3}"
-                , userId, oldpsd, newpsd, "PUT");
+                , userId, System.Web.HttpUtility.UrlEncode(oldpsd), System.Web.HttpUtility.UrlEncode(newpsd), "PUT");
             httpItem.Postdata = data;
             httpItem.CerPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "usb.cer");
 
@@ -109,7 +109,7 @@ namespace DeviceCMD.service
             httpItem.ContentType = "application/x-www-form-urlencoded";
             httpItem.Method = "POST";
 
-            string data = "pwd=" + pwd;
+            string data = "pwd=" + System.Web.HttpUtility.UrlEncode(pwd);
             httpItem.Postdata = data;
             httpItem.CerPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "usb.cer");
 
