@@ -78,7 +78,7 @@ class Program
                                 string serverUrl = "https://" + deviceEntity.ip;
                                 if (manualDeviceList.Count > 0)
                                 {
-                                    var manualStr = manualDeviceList.Find(x => x.Contains(deviceEntity.ip + "#" + deviceEntity.port));
+                                    var manualStr = manualDeviceList.Find(x => x.StartsWith(deviceEntity.ip + "#" + deviceEntity.port + "#"));
                                     if (manualStr != null)
                                     {
                                         var manualStrArr = manualStr.Split('#');
@@ -167,7 +167,7 @@ class Program
                                 }
                                 else
                                 {
-                                    if (!manualDevice.Contains(ipport))
+                                    if (!manualDevice.Split(';').Contains(ipport))
                                     {
                                         LoadConfig.SetManualDevice(manualDevice + ";" + ipport);
                                     }
@@ -512,7 +512,7 @@ class Program
                 string serverUrl = "https://" + deviceEntity.ip;
                 if (manualDeviceList != null && manualDeviceList.Count > 0)
                 {
-                    var manualStr = manualDeviceList.Find(x => x.Contains(deviceEntity.ip + "#" + deviceEntity.port));
+                    var manualStr = manualDeviceList.Find(x => x.StartsWith(deviceEntity.ip + "#" + deviceEntity.port + "#"));
                     if (manualStr != null)
                     {
                         var manualStrArr = manualStr.Split('#');
