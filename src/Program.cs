@@ -554,7 +554,7 @@ class Program
                                Environment.GetFolderPath(
                                    Environment.SpecialFolder.ApplicationData),
                                "vhui.ini");
-            StringBuilder value = new StringBuilder();
+            StringBuilder value = new StringBuilder(1024);
             GetPrivateProfileString("General", "ClientId", "", value, 1024, iniPath);
             string oldClientId = value.ToString();
             if (!ServicesHelper.IsServiceExisted(serviceName))
@@ -583,7 +583,7 @@ class Program
                 if (oldClientId != newClientId)
                 {
                     using ServiceController service = new ServiceController(serviceName);
-                    if (service.Status == ServiceControllerStatus.Running)
+                    if (service.Status != ServiceControllerStatus.Stopped && service.Status != ServiceControllerStatus.StopPending)
                     {
                         service.Stop();
                     }
