@@ -68,7 +68,7 @@ namespace DeviceCMD.common
             RunCmdLinux(cmdLinux, out outputLinux);
             // On Linux, success means the whole trimmed output is "ok" in any case. Extra lines
             // make it false.
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace DeviceCMD.common
                 Program.osArch, EscapeArg(ip));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace DeviceCMD.common
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTOFIND\"", Program.osArch);
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -468,7 +468,7 @@ namespace DeviceCMD.common
                 EscapeArg(deviceNumber));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         public override bool PortLink(string portNo, string deviceNumber, string ip, string pwd = "")
@@ -496,7 +496,7 @@ namespace DeviceCMD.common
                     EscapeArg(pwd));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         public override bool PortUnlink(string portNo, string deviceNumber, string ip)
@@ -514,7 +514,7 @@ namespace DeviceCMD.common
                 EscapeArg(deviceNumber));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace DeviceCMD.common
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"STOP USING ALL LOCAL\"", Program.osArch);
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace DeviceCMD.common
                 EscapeArg(deviceNumber));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         public override bool PortClearAutoConnect(string portNo, string deviceNumber, string ip)
@@ -620,7 +620,7 @@ namespace DeviceCMD.common
                 EscapeArg(deviceNumber));
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace DeviceCMD.common
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTO USE CLEAR ALL\"", Program.osArch);
             var outputLinux = "";
             RunCmdLinux(cmdLinux, out outputLinux);
-            return outputLinux.Trim().ToLower() == "ok" ? true : false;
+            return outputLinux.Trim().ToLower() == "ok";
         }
 
         /// <summary>
