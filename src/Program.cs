@@ -610,8 +610,7 @@ class Program
             IniHelper iniHelper = new IniHelper(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/.vhui");
             iniHelper.WriteValue("General", "ClientId", newClientId);
             //重启服务 sudo systemctl restart pririria
-            string outMsg = "";
-            CMDHelper.RunCmdLinux("sudo systemctl restart pririria", out outMsg);
+            CMDHelper.RunCmdLinux("sudo systemctl restart pririria", out _);
             Thread.Sleep(100);
 
             LoadConfig.SetAccount(newClientId);

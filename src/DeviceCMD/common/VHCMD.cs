@@ -57,15 +57,13 @@ namespace DeviceCMD.common
                 // usbout.txt.
                 var cmd = string.Format("vhui64.exe -t \"MANUAL HUB ADD,{0}\" -r \"{1}usbout.txt\"", EscapeArg(ip),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"MANUAL HUB ADD,{1}\"", Program.osArch,
                 EscapeArg(ip));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             // On Linux, success means the whole trimmed output is "ok" in any case. Extra lines
             // make it false.
             return outputLinux.Trim().ToLower() == "ok";
@@ -80,15 +78,13 @@ namespace DeviceCMD.common
             {
                 var cmd = string.Format("vhui64.exe -t \"MANUAL HUB REMOVE,{0}\" -r \"{1}usbout.txt\"", EscapeArg(ip),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"MANUAL HUB REMOVE,{1}\"",
                 Program.osArch, EscapeArg(ip));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -100,14 +96,12 @@ namespace DeviceCMD.common
             if (Program.isWindows)
             {
                 var cmd = string.Format("vhui64.exe -t \"AUTOFIND\" -r \"{0}usbout.txt\"", appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTOFIND\"", Program.osArch);
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -459,15 +453,13 @@ namespace DeviceCMD.common
                 // are ignored.
                 var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"STOP USING,{1}\"", Program.osArch,
                 EscapeArg(deviceNumber));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -483,8 +475,7 @@ namespace DeviceCMD.common
                 else
                     cmd = string.Format("vhui64.exe -t \"USE,{0},{1}\" -r \"{2}usbout.txt\"", EscapeArg(deviceNumber), EscapeArg(pwd),
                         appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
@@ -494,8 +485,7 @@ namespace DeviceCMD.common
             else
                 cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"USE,{1},{2}\"", Program.osArch, EscapeArg(deviceNumber),
                     EscapeArg(pwd));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -505,15 +495,13 @@ namespace DeviceCMD.common
             {
                 var cmd = string.Format("vhui64.exe -t \"STOP USING,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"STOP USING,{1}\"", Program.osArch,
                 EscapeArg(deviceNumber));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -525,14 +513,12 @@ namespace DeviceCMD.common
             if (Program.isWindows)
             {
                 var cmd = string.Format("vhui64.exe -t \"STOP USING ALL LOCAL\" -r \"{0}usbout.txt\"", appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"STOP USING ALL LOCAL\"", Program.osArch);
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -593,15 +579,13 @@ namespace DeviceCMD.common
                 // Only deviceNumber is sent. portNo and ip are not used.
                 var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTO USE PORT,{1}\"", Program.osArch,
                 EscapeArg(deviceNumber));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -611,15 +595,13 @@ namespace DeviceCMD.common
             {
                 var cmd = string.Format("vhui64.exe -t \"AUTO USE PORT,{0}\" -r \"{1}usbout.txt\"", EscapeArg(deviceNumber),
                     appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTO USE PORT,{1}\"", Program.osArch,
                 EscapeArg(deviceNumber));
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -631,14 +613,12 @@ namespace DeviceCMD.common
             if (Program.isWindows)
             {
                 var cmd = string.Format("vhui64.exe -t \"AUTO USE CLEAR ALL\" -r \"{0}usbout.txt\"", appPath);
-                var output = "";
-                RunCmd(cmd, out output);
+                RunCmd(cmd, out _);
                 return checkIsSuccess("ok");
             }
 
             var cmdLinux = string.Format("/usr/sbin/vhclient{0} -t \"AUTO USE CLEAR ALL\"", Program.osArch);
-            var outputLinux = "";
-            RunCmdLinux(cmdLinux, out outputLinux);
+            RunCmdLinux(cmdLinux, out var outputLinux);
             return outputLinux.Trim().ToLower() == "ok";
         }
 
@@ -653,8 +633,7 @@ namespace DeviceCMD.common
                 "vhui.ini");
             var cmd = string.Format("vhui64.exe -i -c \"" + ini + "\" -l \"{0}usblog.log\" -r \"{1}usbout.txt\"",
                 appPath, appPath);
-            var output = "";
-            RunCmd(cmd, out output);
+            RunCmd(cmd, out _);
             // Installation is checked for "successfully" rather than "ok".
             return checkIsSuccess("successfully");
         }
