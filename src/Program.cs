@@ -533,9 +533,7 @@ class Program
 
                     foreach (var item in portResponse.data)
                     {
-                        PortEntity portEntity = deviceEntity.portList.Find(x => x.address == item.portAddress);
-
-                        ports.Append(item.portId.ToString() + ":" + item.portAddress).Append(",");
+                        ports.Append(item.portId + ":" + item.portAddress).Append(",");
                     }
                     string addressString = ports.ToString();
                     addressString = addressString.Substring(0, addressString.Length - 1);
