@@ -181,12 +181,12 @@ namespace DeviceCMD.service
         }
         private string createSign(Dictionary<string, string> keyValuePairs)
         {
-            List<string> SortedKeys = new List<string>(keyValuePairs.Keys);
-            SortedKeys.Sort();
+            List<string> sortedKeys = new List<string>(keyValuePairs.Keys);
+            sortedKeys.Sort();
 
             bool first = true;
             StringBuilder sbParams = new StringBuilder();
-            foreach (var item in SortedKeys)
+            foreach (var item in sortedKeys)
             {
                 if (first)
                 {
@@ -202,7 +202,7 @@ namespace DeviceCMD.service
                 string valueStr = "";
                 if (vs != null)
                 {
-                    valueStr = vs.ToString();
+                    valueStr = vs;
                 }
                 sbParams.Append(valueStr);
             }
