@@ -114,23 +114,23 @@ namespace DeviceCMD.common
             // it. Lines after "Auto-Find currently" are never parsed.
             if (Program.isWindows)
             {
-                NamedPipeClientStream pipStream = null;
+                NamedPipeClientStream pipeStream = null;
                 StreamWriter pipeWriter = null;
                 StreamReader pipeReader = null;
 
                 var deviceList = new List<DeviceEntity>();
                 try
                 {
-                    pipStream = new NamedPipeClientStream(".", "vhclient", PipeDirection.InOut);
+                    pipeStream = new NamedPipeClientStream(".", "vhclient", PipeDirection.InOut);
                     // Waits up to 3000 ms for the pipe. A timeout throws, is logged, and whatever
                     // was parsed so far is returned, possibly an empty list.
-                    pipStream.Connect(3000);
-                    pipeWriter = new StreamWriter(pipStream);
+                    pipeStream.Connect(3000);
+                    pipeWriter = new StreamWriter(pipeStream);
                     pipeWriter.AutoFlush = true;
 
                     var cmd = "LIST".ToCharArray();
 
-                    pipeReader = new StreamReader(pipStream);
+                    pipeReader = new StreamReader(pipeStream);
 
                     //write command
                     pipeWriter.Write(cmd);
@@ -241,7 +241,7 @@ namespace DeviceCMD.common
                     // succeeded or threw.
                     if (pipeWriter != null) pipeWriter.Close();
                     if (pipeReader != null) pipeReader.Close();
-                    if (pipStream != null) pipStream.Close();
+                    if (pipeStream != null) pipeStream.Close();
                 }
             }
             else
@@ -359,7 +359,7 @@ namespace DeviceCMD.common
         /// </summary>
         private string getDeviceIp(string serverName)
         {
-            NamedPipeClientStream pipStream = null;
+            NamedPipeClientStream pipeStream = null;
             StreamWriter pipeWriter = null;
             StreamReader pipeReader = null;
 
@@ -367,14 +367,14 @@ namespace DeviceCMD.common
             var ip = "";
             try
             {
-                pipStream = new NamedPipeClientStream(".", "vhclient", PipeDirection.InOut);
-                pipStream.Connect(3000);
-                pipeWriter = new StreamWriter(pipStream);
+                pipeStream = new NamedPipeClientStream(".", "vhclient", PipeDirection.InOut);
+                pipeStream.Connect(3000);
+                pipeWriter = new StreamWriter(pipeStream);
                 pipeWriter.AutoFlush = true;
 
                 var cmd = string.Format("SERVER INFO,{0}", serverName).ToCharArray();
 
-                pipeReader = new StreamReader(pipStream);
+                pipeReader = new StreamReader(pipeStream);
 
                 //write command
                 pipeWriter.Write(cmd);
@@ -399,7 +399,7 @@ namespace DeviceCMD.common
             {
                 if (pipeWriter != null) pipeWriter.Close();
                 if (pipeReader != null) pipeReader.Close();
-                if (pipStream != null) pipStream.Close();
+                if (pipeStream != null) pipeStream.Close();
             }
         }
 
