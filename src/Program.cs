@@ -221,10 +221,10 @@ class Program
                             string deviceNumber = args[1];
                             string deviceIp = args[2];
                             string portNo = args[4];
-                            string clientIdParm = "";
+                            string pwd = "";
                             if (args.Length == 6)
                             {
-                                clientIdParm = args[5];
+                                pwd = args[5];
                             }
                             string deviceNo = GetAddress(deviceNumber, portNo);
                             if(string.IsNullOrEmpty(deviceNo))
@@ -233,7 +233,7 @@ class Program
                                 return;
                             }
 
-                            bool result = cmd.PortLink(portNo, deviceNumber + "." + deviceNo, deviceIp, clientIdParm);
+                            bool result = cmd.PortLink(portNo, deviceNumber + "." + deviceNo, deviceIp, pwd);
 
                             Console.WriteLine(result ? "ok" : "fail");
                         }
