@@ -1,5 +1,3 @@
-#region
-
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,8 +5,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using DeviceCMD.service;
-
-#endregion
 
 namespace DeviceCMD.common
 {
